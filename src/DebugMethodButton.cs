@@ -125,6 +125,7 @@ public class DebugMethodButton : MonoBehaviour
 	/// フォント画面へ
 	/// </summary>
 	public void GoFont() {
+		SingletonMonoBehaviour<DebugController>.Instance.ChangeWindow( DebugController.FONT_PATH, DebugController.ON_PATH, DebugController.ON_PATH );
 	}
 	/// <summary>
 	/// エフェクト画面へ

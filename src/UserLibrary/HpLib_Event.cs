@@ -1084,8 +1084,7 @@ namespace UserLibrary
         }
         public virtual int GetDeep(int _evtNumber)
         {
-            // Returns the depth of the slot being played, not of _evtNumber.
-            return this.subBlockDeep[this.playingNumber];
+            return this.subBlockDeep[_evtNumber];
         }
         public int StartSetEventer(string _fileName, string _jumpEventerName, int _checkFlag)
         {
