@@ -150,6 +150,10 @@ public static class Program
 		if( _value is IEnumerable e ) {
 			return "[" + string.Join( ", ", e.Cast<object>().Select( Format ) ) + "]";
 		}
+		Type type = _value.GetType();
+		if( type.IsClass && !( _value is UnityEngine.Object ) && type.GetMethod( "ToString", Type.EmptyTypes ).DeclaringType == typeof( object ) ) {
+			return "{" + string.Join( ", ", type.GetFields().Select( f => f.Name + "=" + Format( f.GetValue( _value ) ) ) ) + "}";
+		}
 		return _value.ToString();
 	}
 }
