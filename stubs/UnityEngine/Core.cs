@@ -39,7 +39,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; internal set; }
-		public static float deltaTime { get; internal set; }
 		public static int frameCount { get; internal set; }
 	}
 
@@ -49,7 +48,7 @@ namespace UnityEngine
 		public static void LogError( object _message ) { Console.WriteLine( "LogError: " + _message ); }
 	}
 
-	public enum KeyCode { None, Escape, Return, Space, Z, X }
+	public enum KeyCode { Escape, Z, X }
 
 	public static class Input
 	{

@@ -17,8 +17,6 @@ namespace UnityEngine
 		/// <summary>What each scene name holds: called when the scene is loaded.</summary>
 		public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
 
-		public static IEnumerable<GameObject> Roots { get { return roots.ToArray(); } }
-
 		/// <summary>Destroys every object and clears time, input and scenes.</summary>
 		public static void Reset() {
 			foreach( GameObject go in roots.ToArray() ) {
@@ -44,7 +42,6 @@ namespace UnityEngine
 
 		public static void RunFrame( float _deltaTime = 1f / 60f ) {
 			Time.frameCount++;
-			Time.deltaTime = _deltaTime;
 			Time.time += _deltaTime;
 			Component[] active = AllComponents( false ).Where( c => !( c is Behaviour b ) || b.enabled ).ToArray();
 			foreach( Component c in active.Where( c => !c.started ) ) {
@@ -125,7 +122,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Runs an engine call; an exception is printed, as Unity logs it, and the frame goes on.</summary>
-		public static bool Guard( Func<bool> _call, object _context ) {
+		internal static bool Guard( Func<bool> _call, object _context ) {
 			try {
 				return _call();
 			} catch( Exception ex ) {

@@ -53,9 +53,6 @@ namespace UnityEngine
 		public static bool operator !=( Object _a, Object _b ) {
 			return !( _a == _b );
 		}
-		public static implicit operator bool( Object _obj ) {
-			return _obj != null;
-		}
 		public override bool Equals( object _other ) {
 			return ReferenceEquals( this, _other );
 		}
