@@ -4,8 +4,7 @@ using UnityEngine.UI;
 public class FPSManager : SingletonMonoBehaviour<FPSManager>
 {
 	public bool IsFpsShow = false;
-	public float Fps = 0f;
-
+	private float fps = 0f;
 	private int frames = 0;
 	private float countStart = 0f;
 
@@ -17,12 +16,12 @@ public class FPSManager : SingletonMonoBehaviour<FPSManager>
 		frames++;
 		float elapsed = Time.time - countStart;
 		if( elapsed >= 1f ) {
-			Fps = frames / elapsed;
+			fps = frames / elapsed;
 			frames = 0;
 			countStart = Time.time;
 		}
 		GameObject view = transform.Find( "Text" ).gameObject;
 		view.SetActive( IsFpsShow );
-		view.GetComponent<Text>().text = "FPS " + Fps.ToString( "0.0" );
+		view.GetComponent<Text>().text = "FPS " + fps.ToString( "0.0" );
 	}
 }

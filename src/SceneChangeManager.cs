@@ -5,8 +5,6 @@ using UnityEngine;
 public enum eSceneName
 {
 	TitleScene,
-	FieldScene,
-	BattleScene,
 }
 
 public class SceneChangeManager : SingletonMonoBehaviour<SceneChangeManager>

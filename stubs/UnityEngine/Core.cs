@@ -31,7 +31,6 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public static int Abs( int _v ) { return Math.Abs( _v ); }
-		public static float Abs( float _v ) { return Math.Abs( _v ); }
 		public static int Clamp( int _v, int _min, int _max ) { return _v < _min ? _min : _v > _max ? _max : _v; }
 		public static float Clamp( float _v, float _min, float _max ) { return _v < _min ? _min : _v > _max ? _max : _v; }
 	}
