@@ -257,8 +257,9 @@ public class DebugController : SingletonMonoBehaviour<DebugController>
 		SetChildAvtive( true, ON_PATH );
 
 		PathNow = ON_PATH;
-		// Opening the menu resets history, so Back from the root activates PathPrev as it stands.
-		PathPrev= string.Empty;
+		// Opening the menu resets history to the root, so Back from the root stays there.
+		PathPrev= ON_PATH;
+		PathPrevBack = ON_PATH;
 	}
 	/// <summary>
 	/// デバッグ終了時の処理
@@ -266,7 +267,7 @@ public class DebugController : SingletonMonoBehaviour<DebugController>
 	public void DebugOff() {
 		IsDebugProc = false;
 		SetChildAvtive( true, OFF_PATH );
-		SetChildAvtive( false, ON_PATH );
+		SetChildAvtive( false, PathNow );
 	}
 
 	/// <summary>

@@ -20,12 +20,16 @@ public class MenuTests : WorldTest
 		SingletonMonoBehaviour<UIManager>.Instance.SetButtonEventUnique( UserUI.eButtonUniquType.Debug_Off );
 		Host.PressKey( KeyCode.Escape );
 		Assert.False( Menu.IsCheckDebugProc() );
-		Assert.Contains( "Off", ShownPanels() );
+		Assert.Equal( "Off", ShownPanels() );
 	}
 
 	[Fact]
 	public void MovesBetweenPanelsAndBack() {
-		Open( "GoField" );
+		Open();
+		Host.PressKey( KeyCode.Escape );
+		Host.PressKey( KeyCode.Escape );
+		Assert.Equal( "On", ShownPanels() );
+		Click( Btn( "On", "GoField" ) );
 		Click( Btn( "Field", "GoEnc" ) );
 		Assert.Equal( "Enc", ShownPanels() );
 		Host.PressKey( KeyCode.Escape );

@@ -510,6 +510,10 @@ namespace UserLibrary
                             jump = j;
                         }
                     }
+                    if (jump < 0)
+                    {
+                        return -1;
+                    }
 
 
                     // バッファからヘッダー情報を取得
@@ -539,12 +543,12 @@ namespace UserLibrary
                     this.eventerData[i] = new byte[eventHeaderAddress[2] - (2 + (2 * this.blockNumber[i]))];
                     Array.Copy(buffer, k, this.eventerData[i], 0, eventHeaderAddress[2] - (2 + (2 * this.blockNumber[i])));
                     this.readPosition[i] = 0;
-                    this.isEventActive[i] = true;
                     this.subBlockDeep[i] = 0;
 
                     // Strings are loaded per slot, so ReadEventString only works for slots started
                     // here.
                     SetEventStringData(i, _fileName);
+                    this.isEventActive[i] = true;
 
                     break;
                 }
@@ -604,6 +608,10 @@ namespace UserLibrary
                             jump = j;
                         }
                     }
+                    if (jump < 0)
+                    {
+                        return -1;
+                    }
 
 
                     // バッファからヘッダー情報を取得
@@ -628,10 +636,10 @@ namespace UserLibrary
                     this.eventerData[i] = new byte[eventHeaderAddress[2] - (2 + (2 * this.blockNumber[i]))];
                     Array.Copy(buffer, k, this.eventerData[i], 0, eventHeaderAddress[2] - (2 + (2 * this.blockNumber[i])));
                     this.readPosition[i] = 0;
-                    this.isEventActive[i] = true;
                     this.subBlockDeep[i] = 0;
 
                     SetEventStringData(i, _fileName);
+                    this.isEventActive[i] = true;
 
                     break;
                 }
@@ -1196,7 +1204,7 @@ namespace UserLibrary
                 }
                 else
                 {
-                    checkiTime = Time.time;
+                    checkiTime = Time.unscaledTime;
                 }
 
                 // The wait finishes on the first Play at or after the saved start time plus the
@@ -1222,7 +1230,7 @@ namespace UserLibrary
                 }
                 else
                 {
-                    this.waitRealTimerHold[this.playingNumber] = Time.time;
+                    this.waitRealTimerHold[this.playingNumber] = Time.unscaledTime;
                 }
             }
 

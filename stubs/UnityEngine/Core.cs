@@ -38,6 +38,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; internal set; }
+		public static float unscaledTime { get; internal set; }
 		public static int frameCount { get; internal set; }
 	}
 

@@ -28,6 +28,7 @@ namespace UnityEngine
 			pointerDown = pointerHeld = pointerUp = false;
 			Scenes.Clear();
 			Time.time = 0f;
+			Time.unscaledTime = 0f;
 			Time.frameCount = 0;
 		}
 
@@ -43,6 +44,7 @@ namespace UnityEngine
 		public static void RunFrame( float _deltaTime = 1f / 60f ) {
 			Time.frameCount++;
 			Time.time += _deltaTime;
+			Time.unscaledTime += _deltaTime;
 			Component[] active = AllComponents( false ).Where( c => !( c is Behaviour b ) || b.enabled ).ToArray();
 			foreach( Component c in active.Where( c => !c.started ) ) {
 				c.started = true;
