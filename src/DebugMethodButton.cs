@@ -699,7 +699,7 @@ public class DebugMethodButton : MonoBehaviour
 
 		// The effect spawns at the centre of the main camera view. The battle flag is set only
 		// when a battle scene exists.
-		int id = SingletonMonoBehaviour<EffectManager>.Instance.CreateEffectDataList( SelfNumber, Camera.main.ViewportToWorldPoint( new Vector2( 0.5f, 0.5f) ), false, 0, 0, (battle != null ? true : false), true );
+		int id = SingletonMonoBehaviour<EffectManager>.Instance.CreateEffectDataList( SelfNumber, Camera.main.ViewportToWorldPoint( new Vector2( 0.5f, 0.5f) ), false, 0, 0, battle != null, true );
 		SingletonMonoBehaviour<EffectManager>.Instance.PlayWaitingAnimetion( id );
 	}
 

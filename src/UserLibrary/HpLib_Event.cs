@@ -165,7 +165,7 @@ namespace UserLibrary
         protected float GetReadEventFloatShort()
         {
             // Fixed-point: the short is in hundredths. For example, 250 becomes 2.5.
-            return (short)this.ReadEvent((int)2) * 0.01f;
+            return (short)this.ReadEvent(2) * 0.01f;
         }
 
         /// <summary>
@@ -176,30 +176,30 @@ namespace UserLibrary
         {
             if (_count == 1)
             {
-                return (short)this.ReadEvent((int)2) * 0.1f;
+                return (short)this.ReadEvent(2) * 0.1f;
             }
             else if (_count == 2)
             {
-                return (short)this.ReadEvent((int)2) * 0.01f;
+                return (short)this.ReadEvent(2) * 0.01f;
             }
             else if (_count == 3)
             {
-                return (short)this.ReadEvent((int)2) * 0.001f;
+                return (short)this.ReadEvent(2) * 0.001f;
             }
             else if (_count == 4)
             {
-                return (short)this.ReadEvent((int)2) * 0.0001f;
+                return (short)this.ReadEvent(2) * 0.0001f;
             }
             else if (_count == 5)
             {
-                return (short)this.ReadEvent((int)2) * 0.00001f;
+                return (short)this.ReadEvent(2) * 0.00001f;
             }
-            return (short)this.ReadEvent((int)2);
+            return (short)this.ReadEvent(2);
         }
 
         protected float GetReadEventFloatInt()
         {
-            return this.ReadEvent((int)4) * 0.01f;
+            return this.ReadEvent(4) * 0.01f;
         }
 
         /// <summary>
@@ -210,26 +210,26 @@ namespace UserLibrary
 
             if (_count == 1)
             {
-                return this.ReadEvent((int)4) * 0.1f;
+                return this.ReadEvent(4) * 0.1f;
             }
             else if (_count == 2)
             {
-                return this.ReadEvent((int)4) * 0.01f;
+                return this.ReadEvent(4) * 0.01f;
             }
             else if (_count == 3)
             {
-                return this.ReadEvent((int)4) * 0.001f;
+                return this.ReadEvent(4) * 0.001f;
             }
             else if (_count == 4)
             {
-                return this.ReadEvent((int)4) * 0.0001f;
+                return this.ReadEvent(4) * 0.0001f;
             }
             else if (_count == 5)
             {
-                return this.ReadEvent((int)4) * 0.00001f;
+                return this.ReadEvent(4) * 0.00001f;
             }
             //! @{
-            return (float)this.ReadEvent((int)4);
+            return this.ReadEvent(4);
             //! @}
         }
 
@@ -239,7 +239,7 @@ namespace UserLibrary
         public bool GetReadEventBool()
         {
             //! @{
-            return ((byte)this.ReadEvent((int)1)) == 1 ? true : false;
+            return (byte)this.ReadEvent(1) == 1;
             //! @}
         }
 
@@ -443,7 +443,7 @@ namespace UserLibrary
                 k = 0;
 
                 // イベントの数を取得
-                int eventerNameLength = (byte)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)1);
+                int eventerNameLength = (byte)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 1);
                 k++;
 
                 // バッファからイベント名を順に取得
@@ -492,7 +492,7 @@ namespace UserLibrary
                     k = 0;
 
                     // イベントの数を取得
-                    int eventerNameLength = (byte)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)1);
+                    int eventerNameLength = (byte)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 1);
                     k = 0;
                     k++;
 
@@ -518,14 +518,14 @@ namespace UserLibrary
 
                     // バッファからヘッダー情報を取得
                     k += 6 * jump;
-                    eventHeaderAddress[1] = (int)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)4);
+                    eventHeaderAddress[1] = SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 4);
                     k += 4;
-                    eventHeaderAddress[2] = ((int)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)2)) & 65535;
+                    eventHeaderAddress[2] = SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 2) & 65535;
                     k += 2;
                     k += 6 * eventHeaderAddress[0] - 6 * jump - 6;
                     k += eventHeaderAddress[1] - (1 + eventHeaderAddress[0] * 6);
 
-                    this.blockNumber[i] = (int)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)2);
+                    this.blockNumber[i] = SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 2);
                     k += 2;
                     this.blockAdress[i] = null;
                     // Block addresses are 2-byte signed offsets into eventerData, not into the
@@ -533,7 +533,7 @@ namespace UserLibrary
                     this.blockAdress[i] = new int[this.blockNumber[i]];
                     for (j = 0; j < this.blockNumber[i]; ++j)
                     {
-                        this.blockAdress[i][j] = (short)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)2);
+                        this.blockAdress[i][j] = (short)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 2);
                         k += 2;
                     }
                     this.eventerData[i] = null;
@@ -592,7 +592,7 @@ namespace UserLibrary
                     k = 0;
 
                     // イベントの数を取得
-                    int eventerNameLength = (byte)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)1);
+                    int eventerNameLength = (byte)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 1);
                     k = 0;
                     k++;
 
@@ -616,20 +616,20 @@ namespace UserLibrary
 
                     // バッファからヘッダー情報を取得
                     k += 6 * jump;
-                    eventHeaderAddress[1] = (int)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)4);
+                    eventHeaderAddress[1] = SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 4);
                     k += 4;
-                    eventHeaderAddress[2] = ((int)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)2)) & 65535;
+                    eventHeaderAddress[2] = SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 2) & 65535;
                     k += 2;
                     k += 6 * eventHeaderAddress[0] - 6 * jump - 6;
                     k += eventHeaderAddress[1] - (1 + eventHeaderAddress[0] * 6);
 
-                    this.blockNumber[i] = (int)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)2);
+                    this.blockNumber[i] = SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 2);
                     k += 2;
                     this.blockAdress[i] = null;
                     this.blockAdress[i] = new int[this.blockNumber[i]];
                     for (j = 0; j < this.blockNumber[i]; ++j)
                     {
-                        this.blockAdress[i][j] = (short)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, (int)2);
+                        this.blockAdress[i][j] = (short)SingletonMonoBehaviour<HpLib_GSystem>.Instance.ConnectRead(buffer, k, 2);
                         k += 2;
                     }
                     this.eventerData[i] = null;
@@ -1115,7 +1115,7 @@ namespace UserLibrary
         {
             this.exmoji[0] = this.ReadEventString();
             this.exmoji[1] = this.ReadEventString();
-            this.TestExData[0] = (int)((short)this.ReadEvent(2));
+            this.TestExData[0] = (short)this.ReadEvent(2);
             this.StartSetEventer(this.exmoji[0], this.exmoji[1], TestExData[0]);
             return false;
         }
@@ -1123,7 +1123,7 @@ namespace UserLibrary
         {
             this.exmoji[0] = this.ReadEventString();
             this.exmoji[1] = this.ReadEventString();
-            this.TestExData[0] = (int)((short)this.ReadEvent(2));
+            this.TestExData[0] = (short)this.ReadEvent(2);
             int next = this.StartSetEventer(this.exmoji[0], this.exmoji[1], TestExData[0]);
             // If the changing slot was the current sub-event, the new slot inherits that role, so
             // waiters keep waiting on the replacement.
@@ -1159,7 +1159,7 @@ namespace UserLibrary
             {
                 this.exmoji[0] = this.ReadEventString();
                 this.exmoji[1] = this.ReadEventString();
-                this.TestExData[0] = (int)((short)this.ReadEvent(2));
+                this.TestExData[0] = (short)this.ReadEvent(2);
                 // A failed start returns -1, which moves the state to "finished" so that later
                 // START_SUB_EVENT opcodes are skipped.
                 this.nowSubEvent = this.StartSetEventer(this.exmoji[0], this.exmoji[1], TestExData[0]);
@@ -1306,7 +1306,7 @@ namespace UserLibrary
         public bool ms_EV_CALL_EVENT()
         {
             this.exmoji[1] = this.ReadEventString();
-            this.TestExData[0] = (int)((short)this.ReadEvent(2));
+            this.TestExData[0] = (short)this.ReadEvent(2);
             // A failed start returns true, which ends this slot's turn.
             if (this.StartSetEventer(string.Empty, this.exmoji[1], this.TestExData[0]) < 0)
             {
