@@ -33,9 +33,8 @@ public class DebugMethodButton : MonoBehaviour
 	/// Ons the toggle.
 	/// </summary>
 	void OnToggle() {
-		bool toggle = true;
 		// XOR with true flips the flag, and the colour is redrawn to match.
-		IsToggle ^= toggle;
+		IsToggle ^= true;
 		gameObject.GetComponent<Image>().color = SingletonMonoBehaviour<DebugController>.Instance.GetButtonColor( IsToggle );
 	}
 

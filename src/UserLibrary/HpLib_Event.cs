@@ -428,7 +428,6 @@ namespace UserLibrary
         {
             int i, j;
             int k;
-            int[] eventHeaderAddress = new int[5];
 
             for (i = 0; i < this.EventMaxNumber; ++i)
             {
@@ -677,14 +676,13 @@ namespace UserLibrary
             else if ((_fileName + lang.GetEventName()) == "ev_op_cn") size = 206;
             i += 4;
             eventStringData[_index] = new string[size];
-            byte[] textBuffer = buffer;
 
             // Create character text string.
             int i2;
             // Delimiter is "\n".
             int counter = 0;
             int letter = 0;
-            int ln = textBuffer.Length;
+            int ln = buffer.Length;
             bool isEngield = lang == eLocaleLanguage.EN;
             try
             {
@@ -695,7 +693,7 @@ namespace UserLibrary
                 {
                     counter++;
                     // If last string is "\n"
-                    if (textBuffer[i2] == '\n')
+                    if (buffer[i2] == '\n')
                     {
                         if (counter <= 1)
                         {
@@ -705,7 +703,7 @@ namespace UserLibrary
                         {
                             try
                             {
-                                eventStringData[_index][letter] = Encoding.UTF8.GetString(textBuffer, i, counter - 1);
+                                eventStringData[_index][letter] = Encoding.UTF8.GetString(buffer, i, counter - 1);
                                 if (isEngield)
                                 {
                                     // English text has the ideographic comma replaced with an
@@ -1108,8 +1106,7 @@ namespace UserLibrary
             {
                 _fileName = this.eventerFileName[this.playingNumber];
             }
-            int r = this.SetEventer(_fileName, _jumpEventerName);
-            return r;
+            return this.SetEventer(_fileName, _jumpEventerName);
         }
         public virtual bool ms_EV_START_EVENT()
         {
