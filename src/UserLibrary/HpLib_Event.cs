@@ -34,7 +34,7 @@ namespace UserLibrary
         public const int EVENT_BOOL_LENGTH = 20;        // イベントフラグ数
 
         // ============================== 変数 ==============================
-        protected int nowActivereadPosition = 0;    // 再生中カウント
+        protected int nowPlayingCount = 0;         // 再生中カウント
         protected string[] eventerFileName;         // 各イベントファイル名
         protected string[] eventerEventerName;      // 各イベント先頭名
         protected bool[] isEventActive;             // そのイベントが動いているかの判定
@@ -61,7 +61,7 @@ namespace UserLibrary
         [System.NonSerialized]
         public int[] f = new int[EVENT_BOOL_LENGTH];    // 進行フラグ
         // -- 仮置変数相当 --
-        protected int[] TestExData = new int[EVENT_BOOL_LENGTH];
+        protected int[] exdata = new int[EVENT_BOOL_LENGTH];
         protected float[] exdataf = new float[EVENT_BOOL_LENGTH];
         protected string[] exmoji = new string[10];
         protected bool[] isex = new bool[EVENT_BOOL_LENGTH];
@@ -127,7 +127,7 @@ namespace UserLibrary
             this.InitTelop();
             //! @{
             this.jumpNumber = 0;
-            this.nowActivereadPosition = 0;
+            this.nowPlayingCount = 0;
             // -2 is the only state in which START_SUB_EVENT launches a sub-event.
             this.nowSubEvent = -2;
             this.checkEventerName = string.Empty;
@@ -683,7 +683,7 @@ namespace UserLibrary
             int counter = 0;
             int letter = 0;
             int ln = buffer.Length;
-            bool isEngield = lang == eLocaleLanguage.EN;
+            bool isEnglish = lang == eLocaleLanguage.EN;
             try
             {
                 // Only text followed by '\n' is stored, so a last line without one is dropped. An
@@ -704,7 +704,7 @@ namespace UserLibrary
                             try
                             {
                                 eventStringData[_index][letter] = Encoding.UTF8.GetString(buffer, i, counter - 1);
-                                if (isEngield)
+                                if (isEnglish)
                                 {
                                     // English text has the ideographic comma replaced with an
                                     // ASCII comma.
@@ -870,15 +870,15 @@ namespace UserLibrary
         }
         public virtual int GetPlayingCount()
         {
-            this.nowActivereadPosition = 0;
+            this.nowPlayingCount = 0;
             for (int i = 0; i < this.EventMaxNumber; ++i)
             {
                 if (this.isEventActive[i])
                 {
-                    ++this.nowActivereadPosition;
+                    ++this.nowPlayingCount;
                 }
             }
-            return this.nowActivereadPosition;
+            return this.nowPlayingCount;
         }
         //! @}
 
@@ -975,12 +975,12 @@ namespace UserLibrary
                         if (!this.ms_EV_WAIT_TIME()) { continue; }
                         break;
                     case 11:
-                        this.TestExData[0] = (short)this.ReadEvent(2);
-                        if (!this.ms_EV_EF_ON(TestExData[0])) { continue; }
+                        this.exdata[0] = (short)this.ReadEvent(2);
+                        if (!this.ms_EV_EF_ON(exdata[0])) { continue; }
                         break;
                     case 12:
-                        this.TestExData[0] = (short)this.ReadEvent(2);
-                        if (!this.ms_EV_EF_OFF(TestExData[0])) { continue; }
+                        this.exdata[0] = (short)this.ReadEvent(2);
+                        if (!this.ms_EV_EF_OFF(exdata[0])) { continue; }
                         break;
                     case 5:
                         if (!this.ms_EV_CHECK_NUMBER()) { continue; }
@@ -1062,9 +1062,9 @@ namespace UserLibrary
         }
         public virtual bool ms_EV_CALL_BLOCK()
         {
-            this.TestExData[0] = (byte)this.ReadEvent(1);
-            this.TestExData[1] = (short)this.ReadEvent(2);
-            if ((this.TestExData[1] == 0) || (this.CheckFlag(this.TestExData[1])))
+            this.exdata[0] = (byte)this.ReadEvent(1);
+            this.exdata[1] = (short)this.ReadEvent(2);
+            if ((this.exdata[1] == 0) || (this.CheckFlag(this.exdata[1])))
             {
                 // Each slot has a 16-entry return stack, so nesting deeper than 16 calls overruns
                 // it.
@@ -1072,7 +1072,7 @@ namespace UserLibrary
                 ++this.subBlockDeep[this.playingNumber];
                 // A flag operand of 0 always calls. Otherwise CheckFlag decides, and a negative
                 // flag means "call if the flag is off".
-                this.readPosition[this.playingNumber] = this.blockAdress[this.playingNumber][this.TestExData[0]];
+                this.readPosition[this.playingNumber] = this.blockAdress[this.playingNumber][this.exdata[0]];
             }
             return false;
         }
@@ -1112,16 +1112,16 @@ namespace UserLibrary
         {
             this.exmoji[0] = this.ReadEventString();
             this.exmoji[1] = this.ReadEventString();
-            this.TestExData[0] = (short)this.ReadEvent(2);
-            this.StartSetEventer(this.exmoji[0], this.exmoji[1], TestExData[0]);
+            this.exdata[0] = (short)this.ReadEvent(2);
+            this.StartSetEventer(this.exmoji[0], this.exmoji[1], exdata[0]);
             return false;
         }
         public virtual bool ms_EV_CHANGE_EVENT()
         {
             this.exmoji[0] = this.ReadEventString();
             this.exmoji[1] = this.ReadEventString();
-            this.TestExData[0] = (short)this.ReadEvent(2);
-            int next = this.StartSetEventer(this.exmoji[0], this.exmoji[1], TestExData[0]);
+            this.exdata[0] = (short)this.ReadEvent(2);
+            int next = this.StartSetEventer(this.exmoji[0], this.exmoji[1], exdata[0]);
             // If the changing slot was the current sub-event, the new slot inherits that role, so
             // waiters keep waiting on the replacement.
             if (this.nowSubEvent == this.playingNumber)
@@ -1156,10 +1156,10 @@ namespace UserLibrary
             {
                 this.exmoji[0] = this.ReadEventString();
                 this.exmoji[1] = this.ReadEventString();
-                this.TestExData[0] = (short)this.ReadEvent(2);
+                this.exdata[0] = (short)this.ReadEvent(2);
                 // A failed start returns -1, which moves the state to "finished" so that later
                 // START_SUB_EVENT opcodes are skipped.
-                this.nowSubEvent = this.StartSetEventer(this.exmoji[0], this.exmoji[1], TestExData[0]);
+                this.nowSubEvent = this.StartSetEventer(this.exmoji[0], this.exmoji[1], exdata[0]);
                 return false;
             }
         }
@@ -1194,19 +1194,19 @@ namespace UserLibrary
             if (this.waitRealTimer[this.playingNumber] > 0f)
             {
 
-                float checkiTime;
+                float checkTime;
                 if (this.IsWaitRealTimeScale)
                 {
-                    checkiTime = Time.time;
+                    checkTime = Time.time;
                 }
                 else
                 {
-                    checkiTime = Time.unscaledTime;
+                    checkTime = Time.unscaledTime;
                 }
 
                 // The wait finishes on the first Play at or after the saved start time plus the
                 // duration. It then skips the 2-byte operand, the same way ms_EV_WAIT does.
-                if (checkiTime - this.waitRealTimerHold[this.playingNumber] >= this.waitRealTimer[this.playingNumber])
+                if (checkTime - this.waitRealTimerHold[this.playingNumber] >= this.waitRealTimer[this.playingNumber])
                 {
                     this.waitRealTimer[this.playingNumber] = -1f;
                     this.readPosition[this.playingNumber] += 2;
@@ -1303,9 +1303,9 @@ namespace UserLibrary
         public bool ms_EV_CALL_EVENT()
         {
             this.exmoji[1] = this.ReadEventString();
-            this.TestExData[0] = (short)this.ReadEvent(2);
+            this.exdata[0] = (short)this.ReadEvent(2);
             // A failed start returns true, which ends this slot's turn.
-            if (this.StartSetEventer(string.Empty, this.exmoji[1], this.TestExData[0]) < 0)
+            if (this.StartSetEventer(string.Empty, this.exmoji[1], this.exdata[0]) < 0)
             {
                 return true;
             }
@@ -1333,10 +1333,10 @@ namespace UserLibrary
         /// <returns> 使われていない仕様 </returns>
         public bool ms_EV_JUMP()
         {
-            this.TestExData[0] = (byte)this.ReadEvent(1);
-            this.TestExData[1] = (short)this.ReadEvent(2);
+            this.exdata[0] = (byte)this.ReadEvent(1);
+            this.exdata[1] = (short)this.ReadEvent(2);
 
-            return this.ms_EV_JUMP(this.TestExData[0], this.TestExData[1]);
+            return this.ms_EV_JUMP(this.exdata[0], this.exdata[1]);
         }
         #region ENABLE BGM
         public bool PlayEventBGM()
@@ -1344,19 +1344,19 @@ namespace UserLibrary
             switch (this.PrevEventNumber)
             {
                 case 100: // 通常再生
-                    TestExData[0] = (short)ReadEvent(2);
-                    if (Util.IsEnumDefined<eBgmName>(TestExData[0]))
+                    exdata[0] = (short)ReadEvent(2);
+                    if (Util.IsEnumDefined<eBgmName>(exdata[0]))
                     {
-                        SingletonMonoBehaviour<AudioManager>.Instance.PlayBgm(((eBgmName)TestExData[0]).GetName(), -1f, -1f);
+                        SingletonMonoBehaviour<AudioManager>.Instance.PlayBgm(((eBgmName)exdata[0]).GetName(), -1f, -1f);
                     }
                     break;
                 case 101: // フェードイン指定再生
-                    TestExData[0] = (short)this.ReadEvent(2);
+                    exdata[0] = (short)this.ReadEvent(2);
                     exdataf[0] = this.GetReadEventFloatShort(2);
                     exdataf[1] = this.GetReadEventFloatShort(2);
-                    if (Util.IsEnumDefined<eBgmName>(TestExData[0]))
+                    if (Util.IsEnumDefined<eBgmName>(exdata[0]))
                     {
-                        SingletonMonoBehaviour<AudioManager>.Instance.PlayBgm(((eBgmName)TestExData[0]).GetName(), exdataf[0], exdataf[1]);
+                        SingletonMonoBehaviour<AudioManager>.Instance.PlayBgm(((eBgmName)exdata[0]).GetName(), exdataf[0], exdataf[1]);
                     }
                     break;
                 case 102: // BGMボリューム変更
@@ -1375,10 +1375,10 @@ namespace UserLibrary
                     SingletonMonoBehaviour<AudioManager>.Instance.FadeOutBgm(GetReadEventFloatShort(), -1f);
                     break;
                 case 107: // 任意読み込み
-                    TestExData[0] = (short)ReadEvent(2);
-                    if (Util.IsEnumDefined<eBgmName>(TestExData[0]))
+                    exdata[0] = (short)ReadEvent(2);
+                    if (Util.IsEnumDefined<eBgmName>(exdata[0]))
                     {
-                        SingletonMonoBehaviour<AudioManager>.Instance.LoadBgm(((eBgmName)TestExData[0]).GetName());
+                        SingletonMonoBehaviour<AudioManager>.Instance.LoadBgm(((eBgmName)exdata[0]).GetName());
                     }
                     break;
                 case 108: // 任意読み込み(複数)
@@ -1386,15 +1386,15 @@ namespace UserLibrary
                     List<string> soundNames = new List<string>();
                     while (true)
                     {
-                        TestExData[0] = (short)ReadEvent(2);
+                        exdata[0] = (short)ReadEvent(2);
                         // The id list ends at the first negative id. Ids that are not enum members
                         // are skipped.
-                        if (TestExData[0] < 0)
+                        if (exdata[0] < 0)
                             break;
 
-                        if (Util.IsEnumDefined<eBgmName>(TestExData[0]))
+                        if (Util.IsEnumDefined<eBgmName>(exdata[0]))
                         {
-                            soundNames.Add(((eBgmName)TestExData[0]).GetName());
+                            soundNames.Add(((eBgmName)exdata[0]).GetName());
                         }
                     }
                     SingletonMonoBehaviour<AudioManager>.Instance.LoadBgm(soundNames.ToArray(), false);
@@ -1422,18 +1422,18 @@ namespace UserLibrary
             switch (this.PrevEventNumber)
             {
                 case 200: // SE再生
-                    TestExData[0] = (short)ReadEvent(2);
-                    if (Util.IsEnumDefined<eSeName>(TestExData[0]))
+                    exdata[0] = (short)ReadEvent(2);
+                    if (Util.IsEnumDefined<eSeName>(exdata[0]))
                     {
-                        SingletonMonoBehaviour<AudioManager>.Instance.PlaySe(((eSeName)TestExData[0]).GetName(), 0f);
+                        SingletonMonoBehaviour<AudioManager>.Instance.PlaySe(((eSeName)exdata[0]).GetName(), 0f);
                     }
                     break;
                 case 201: // フェードイン指定再生
-                    TestExData[0] = (short)ReadEvent(2);
+                    exdata[0] = (short)ReadEvent(2);
                     exdataf[0] = GetReadEventFloatShort(2);
-                    if (Util.IsEnumDefined<eSeName>(TestExData[0]))
+                    if (Util.IsEnumDefined<eSeName>(exdata[0]))
                     {
-                        SingletonMonoBehaviour<AudioManager>.Instance.PlaySe(((eSeName)TestExData[0]).GetName(), exdataf[0]);
+                        SingletonMonoBehaviour<AudioManager>.Instance.PlaySe(((eSeName)exdata[0]).GetName(), exdataf[0]);
                     }
                     break;
                 case 202: // SEボリューム変更
@@ -1446,10 +1446,10 @@ namespace UserLibrary
                     SingletonMonoBehaviour<AudioManager>.Instance.IsSeMute = false;
                     break;
                 case 205:
-                    TestExData[0] = (short)ReadEvent(2);
-                    if (Util.IsEnumDefined<eSeName>(TestExData[0]))
+                    exdata[0] = (short)ReadEvent(2);
+                    if (Util.IsEnumDefined<eSeName>(exdata[0]))
                     {
-                        SingletonMonoBehaviour<AudioManager>.Instance.LoadSe(((eSeName)TestExData[0]).GetName());
+                        SingletonMonoBehaviour<AudioManager>.Instance.LoadSe(((eSeName)exdata[0]).GetName());
                     }
                     break;
                 case 206: // 任意読み込み(複数)
@@ -1457,14 +1457,14 @@ namespace UserLibrary
                     List<string> soundNames = new List<string>();
                     while (true)
                     {
-                        TestExData[0] = (short)ReadEvent(2);
+                        exdata[0] = (short)ReadEvent(2);
                         // The list ends at a negative id, the same way as the BGM list.
-                        if (TestExData[0] < 0)
+                        if (exdata[0] < 0)
                             break;
 
-                        if (Util.IsEnumDefined<eSeName>(TestExData[0]))
+                        if (Util.IsEnumDefined<eSeName>(exdata[0]))
                         {
-                            soundNames.Add(((eSeName)TestExData[0]).GetName());
+                            soundNames.Add(((eSeName)exdata[0]).GetName());
                         }
                     }
                     SingletonMonoBehaviour<AudioManager>.Instance.LoadSe(soundNames.ToArray(), false);
