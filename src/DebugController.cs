@@ -205,8 +205,8 @@ public class DebugController : SingletonMonoBehaviour<DebugController>
 	/// Back presses keep stepping through these stored paths.
 	/// </summary>
 	public void BackPage() {
-		SetChildAvtive( false, PathNow );
-		SetChildAvtive( true, PathPrev );
+		SetChildActive( false, PathNow );
+		SetChildActive( true, PathPrev );
 		PathNow = PathPrev;
 		PathPrev = PathPrevBack;
 	}
@@ -219,24 +219,24 @@ public class DebugController : SingletonMonoBehaviour<DebugController>
 		IsRunInit	= true;
 		IsDebugProc	= false;
 
-		SetChildAvtive( false, ON_PATH );
-		SetChildAvtive( false, FLAG_PATH );
-		SetChildAvtive( false, FIELD_PATH );
-		SetChildAvtive( false, MAP_PATH );
-		SetChildAvtive( false, BATTLE_PATH );
-		SetChildAvtive( false, ENEMY_ACTION_PATH );
-		SetChildAvtive( false, PAD_PATH );
-		SetChildAvtive( false, FONT_PATH );
-		SetChildAvtive( false, SAVE_PATH );
-		SetChildAvtive( false, LOAD_PATH );
-		SetChildAvtive( false, DATA_PATH );
-		SetChildAvtive( false, STATE_PATH );
-		SetChildAvtive( false, ENC_PATH );
-		SetChildAvtive( false, ITEM_PATH );
-		SetChildAvtive( false, EFFECT_PATH );
-		SetChildAvtive( false, WEATHER_PATH );
-		SetChildAvtive( false, BETA_PATH );
-		SetChildAvtive( false, EVENT_PATH );
+		SetChildActive( false, ON_PATH );
+		SetChildActive( false, FLAG_PATH );
+		SetChildActive( false, FIELD_PATH );
+		SetChildActive( false, MAP_PATH );
+		SetChildActive( false, BATTLE_PATH );
+		SetChildActive( false, ENEMY_ACTION_PATH );
+		SetChildActive( false, PAD_PATH );
+		SetChildActive( false, FONT_PATH );
+		SetChildActive( false, SAVE_PATH );
+		SetChildActive( false, LOAD_PATH );
+		SetChildActive( false, DATA_PATH );
+		SetChildActive( false, STATE_PATH );
+		SetChildActive( false, ENC_PATH );
+		SetChildActive( false, ITEM_PATH );
+		SetChildActive( false, EFFECT_PATH );
+		SetChildActive( false, WEATHER_PATH );
+		SetChildActive( false, BETA_PATH );
+		SetChildActive( false, EVENT_PATH );
 	}
 
 	/// <summary>
@@ -253,8 +253,8 @@ public class DebugController : SingletonMonoBehaviour<DebugController>
 	private void DebugOn() {
 		IsDebugProc = true;
 
-		SetChildAvtive( false, OFF_PATH );
-		SetChildAvtive( true, ON_PATH );
+		SetChildActive( false, OFF_PATH );
+		SetChildActive( true, ON_PATH );
 
 		PathNow = ON_PATH;
 		// Opening the menu resets history to the root, so Back from the root stays there.
@@ -266,15 +266,15 @@ public class DebugController : SingletonMonoBehaviour<DebugController>
 	/// </summary>
 	public void DebugOff() {
 		IsDebugProc = false;
-		SetChildAvtive( true, OFF_PATH );
-		SetChildAvtive( false, PathNow );
+		SetChildActive( true, OFF_PATH );
+		SetChildActive( false, PathNow );
 	}
 
 	/// <summary>
 	/// Find needs a direct child with this exact name under DebugObject. Every path constant must
 	/// match a child name, or the call fails.
 	/// </summary>
-	private void SetChildAvtive( bool _isActive, string _path ) {
+	private void SetChildActive( bool _isActive, string _path ) {
 		DebugObject.transform.Find( _path ).gameObject.SetActive( _isActive );
 	}
 
@@ -290,8 +290,8 @@ public class DebugController : SingletonMonoBehaviour<DebugController>
 	/// <param name="_now">現在のルート</param>
 	/// <param name="_prev">一つ前のルート</param>
 	public void ChangeWindow( string _change, string _now, string _prev  ) {
-		SetChildAvtive( true, _change );
-		SetChildAvtive( false, _now );
+		SetChildActive( true, _change );
+		SetChildActive( false, _now );
 
 		PathNow = _change;
 		PathPrev = _now;

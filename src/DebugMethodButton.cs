@@ -38,8 +38,8 @@ public class DebugMethodButton : MonoBehaviour
 		gameObject.GetComponent<Image>().color = SingletonMonoBehaviour<DebugController>.Instance.GetButtonColor( IsToggle );
 	}
 
-	void ChangeColor( DebugMethodButton _class ) {
-		_class.gameObject.GetComponent<Image>().color = SingletonMonoBehaviour<DebugController>.Instance.GetButtonColor( _class.IsToggle );
+	void ChangeColor( DebugMethodButton _button ) {
+		_button.gameObject.GetComponent<Image>().color = SingletonMonoBehaviour<DebugController>.Instance.GetButtonColor( _button.IsToggle );
 	}
 
 	/// <summary>
@@ -296,14 +296,14 @@ public class DebugMethodButton : MonoBehaviour
 
 		GameObject content = SingletonMonoBehaviour<DebugController>.Instance.GetChild( DebugController.ENEMY_ACTION_PATH );
 
-		DebugMethodButton[] ma = content.GetComponentsInChildren< DebugMethodButton >();
-		int length = ma.Length;
+		DebugMethodButton[] buttons = content.GetComponentsInChildren< DebugMethodButton >();
+		int length = buttons.Length;
 		// Buttons are renumbered by hierarchy order each time the panel opens. Action i is
 		// labelled i+1 so the display starts from 1.
 		for( int i = 0; i < length; i++ ) {
-			ma[ i ].SelfNumber = i;
-			ma[ i ].SetText( "敵アクション指定："+ (i+1)  );
-			ChangeColor( ma[ i ] );
+			buttons[ i ].SelfNumber = i;
+			buttons[ i ].SetText( "敵アクション指定："+ (i+1)  );
+			ChangeColor( buttons[ i ] );
 		}
 	}
 
@@ -418,14 +418,14 @@ public class DebugMethodButton : MonoBehaviour
 	/// </summary>
 	public void SetFontButton() {
 
-		DebugScrollFont scrool = transform.parent.GetComponent<DebugScrollFont>();
+		DebugScrollFont scroll = transform.parent.GetComponent<DebugScrollFont>();
 		// Reselecting the current font is ignored, which avoids reloading it and reassigning every
 		// Text.
-		if( scrool.NowSelectID == SelfNumber ) {
+		if( scroll.NowSelectID == SelfNumber ) {
 			return;
 		}
 
-		scrool.NowSelectID = SelfNumber;
+		scroll.NowSelectID = SelfNumber;
 		gameObject.GetComponent<Image>().color = SingletonMonoBehaviour<DebugController>.Instance.GetButtonColor( true );
 
 		Font setFont = (Font)Resources.Load( "Fonts/"+ gameObject.GetComponentInChildren<Text>().text );
@@ -476,9 +476,9 @@ public class DebugMethodButton : MonoBehaviour
 	}
 	IEnumerator LoadButtonBackTitle() {
 
-		var m_scene = SingletonMonoBehaviour<SceneChangeManager>.Instance.ChangeSceneAsync( eSceneName.TitleScene );
-		while( m_scene.MoveNext() ) {
-			yield return m_scene.Current;
+		var sceneChange = SingletonMonoBehaviour<SceneChangeManager>.Instance.ChangeSceneAsync( eSceneName.TitleScene );
+		while( sceneChange.MoveNext() ) {
+			yield return sceneChange.Current;
 		}
 		// NowProcCount is raised once after the scene change and again once the title scene is
 		// registered.
@@ -486,18 +486,18 @@ public class DebugMethodButton : MonoBehaviour
 
 		yield return -1;
 
-		var m_title = SingletonMonoBehaviour<SceneManager>.Instance.GetScene<TitleScene>( UserScene.eSceneKind.Title );
+		var title = SingletonMonoBehaviour<SceneManager>.Instance.GetScene<TitleScene>( UserScene.eSceneKind.Title );
 		// The title scene may register a frame or more after the async change ends, so this polls
 		// each frame until it appears.
-		while( m_title == null ) {
+		while( title == null ) {
 			yield return -1;
-			m_title = SingletonMonoBehaviour<SceneManager>.Instance.GetScene<TitleScene>( UserScene.eSceneKind.Title );
+			title = SingletonMonoBehaviour<SceneManager>.Instance.GetScene<TitleScene>( UserScene.eSceneKind.Title );
 		}
 		SingletonMonoBehaviour<LoadingManager>.Instance.NowProcCount++;
 		yield return -1;
 
 		// Called only after the title scene is found, which is why the null wait comes first.
-		m_title.LoadAfterInitSetting( true );
+		title.LoadAfterInitSetting( true );
 	}
 
 	/// <summary>
