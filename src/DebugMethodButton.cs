@@ -575,7 +575,7 @@ public class DebugMethodButton : MonoBehaviour
 
 			// Values below 17 are state effects stored in btST. 17 and 18 fall through both
 			// branches and change nothing.
-			if( SelfNumber < 17 ) {
+			if( SelfNumber < OriginalGameData.STATE_COUNT ) {
 				int type = ogd.GetHitState( SelfNumber, -1 );
 				switch( SelfNumber ) {
 					case 2:		 type = 3; break;
